@@ -12,6 +12,19 @@ namespace Brarozo.GenHealthCheck
 
 		DRMInstallerSubType InstallerSubType { get; }
 	}
+
+	public interface IDRMUserConfigFile : IPIHCUserConfigFile
+	{
+		System.Version CurrentVersion { get; set; }
+	}
+
+	public interface IDRMInstallDirectoryInfo
+	{
+	}
+
+	public interface IDRMModel
+	{
+	}
 }
 
 

@@ -11,8 +11,6 @@ namespace Brarozo.GenHealthCheck.InstallInfo
 
     using Brarozo.GenHealthCheck;
     using Brarozo.GenHealthCheck.XmlSchema;
-    using Brarozo.GenHealthCheck.InChargeParsing;
-    using Brarozo.GenHealthCheck.XPath;
     using Brarozo.GenHealthCheck.Quavito;
 
     [Export(typeof(ICurrentInstallerInfo))]

@@ -96,7 +96,8 @@ namespace Brarozo.GenHealthCheck.InstallInfo
                         new XAttribute(XPIHCNames.INSTALLER_RELEASE_TEXT, info.InstallerReleaseText),
                         new XAttribute(XPIHCNames.CAN_CLEAN_INSTALL, info.CanCleanInstall),
                         new XAttribute(XPIHCNames.PIHC_DISPLAY_TEXT, info.PIHCDisplayText),
-                        new XAttribute(XPIHCNames.MIN_SUPPORTED_VERSION, info.MinSupportedVersion.ToString())
+                        new XAttribute(XPIHCNames.MIN_SUPPORTED_VERSION, info.MinSupportedVersion.ToString()),
+                        new XAttribute(XPIHCNames.INSTALLER_SUB_TYPE, ((IDRMCurrentInstallerInfo)info).InstallerSubType)
                         )
                     )
                  );

@@ -6,7 +6,6 @@
 using System.ComponentModel.Composition;
 using Brarozo.GenHealthCheck.Sequence.Framework;
 using Brarozo.GenHealthCheck.Sequence.Phases;
-using Brarozo.GenHealthCheck.TestXmlParsing;
 
 namespace Brarozo.GenHealthCheck.Sequence
 {

@@ -11,7 +11,6 @@ namespace Brarozo.GenHealthCheck.Sequence
     using System.Collections.Generic;
 
     using Brarozo.GenHealthCheck.XmlSchema;
-    using Brarozo.GenHealthCheck.XPath;
     using Brarozo.GenHealthCheck.SingleTests;
     using Caliburn.Micro;
 

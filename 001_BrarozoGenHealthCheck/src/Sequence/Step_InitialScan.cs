@@ -11,8 +11,6 @@ namespace Brarozo.GenHealthCheck.Sequence
     using Brarozo.GenHealthCheck.SingleTests;
     using Tests = Brarozo.GenHealthCheck.SingleTests.Tests;
     using Brarozo.GenHealthCheck.XmlSchema;
-    using Brarozo.GenHealthCheck.XPath;
-    using Brarozo.GenHealthCheck.TestXmlParsing;
 
     internal class Step_InitialScan : Framework.StepBase_WithTests
     {

@@ -13,7 +13,6 @@ namespace Brarozo.GenHealthCheck.Sequence
     using System.Collections.Generic;
 
     using Brarozo.GenHealthCheck.XmlSchema;
-    using Brarozo.GenHealthCheck.XPath;
     using Caliburn.Micro;
 
     /// <summary>

@@ -11,7 +11,6 @@ using Brarozo.GenHealthCheck.Sequence.Framework;
 using Brarozo.GenHealthCheck.SingleTests;
 using Tests = Brarozo.GenHealthCheck.SingleTests.Tests;
 using Brarozo.GenHealthCheck.XmlSchema;
-using Brarozo.GenHealthCheck.XPath;
 using Brarozo.Generic.Flavour;
 using Brarozo.Generic.Model;
 

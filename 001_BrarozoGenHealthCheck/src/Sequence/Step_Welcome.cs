@@ -6,8 +6,6 @@ using System.ComponentModel.Composition;
 using Caliburn.Micro;
 using Brarozo.GenHealthCheck.Sequence.Framework;
 using Brarozo.GenHealthCheck.XmlSchema;
-using Brarozo.GenHealthCheck.XPath;
-using Brarozo.GenHealthCheck.TestXmlParsing;
 using Brarozo.Generic.Flavour;
 
 namespace Brarozo.GenHealthCheck.Sequence

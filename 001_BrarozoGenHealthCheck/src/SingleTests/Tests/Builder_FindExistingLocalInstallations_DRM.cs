@@ -69,7 +69,7 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
 				// rejected one stays in TestedDirectories.
 				if (d.ActiveDirectory != null && d.ActiveDirectory.IsInstallDirValid == IsChecked.YES)
 				{
-					d.DetectedState = DetectedStateType.UPDATE;
+					d.DetectedState = InstallTypeActions.Upgrade;
 				}
 				else
 				{
@@ -88,7 +88,7 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
 					f.InstallDir = d.ActiveDirectory.InstallDir;
 					f.CurrentVersion = d.ActiveDirectory.CurrentVersion;
 
-					if (d.DetectedState == DetectedStateType.UPDATE)
+					if (d.DetectedState == InstallTypeActions.Upgrade)
 					{
 						helper.TraceMessage("This is an update install");
 						helper.TraceMessage("Using install directory [{0}]", f.InstallDir);
@@ -96,7 +96,7 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
 						// and customer reference
 						f.CustomerReference = "????-??";
 					}
-					else if (d.DetectedState == DetectedStateType.NEW)
+					else if (d.DetectedState == InstallTypeActions.NewInstall)
 					{
 						// A new install is accepted only when the installer can do a clean
 						// install; an update-only installer fails here with a text formatted from
@@ -141,7 +141,7 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
 
 			if (driveLetter != string.Empty)
 			{
-				dirDataMgr.DetectedState = DetectedStateType.NEW;
+				dirDataMgr.DetectedState = InstallTypeActions.NewInstall;
 
                 string installDir = System.IO.Path.Combine(driveLetter, BespokeGlobal.Directories.DRM_DEFAULT_INSTALL_DIR_NAME);
 				DRMInstallDirectoryInfo d = new DRMInstallDirectoryInfo(installDir, false);

@@ -5,7 +5,7 @@
  * anew for each MEF import, and its constructor subscribes its handler to the current test run so
  * the run calls it when tests execute. The handler wraps RunDirectoryDetectionTest, which reads
  * the install directory from the active user config file, picks a failure message by install
- * subtype and records the final status on the helper.
+ * action and records the final status on the helper.
  */
 using System;
 using System.Collections.Generic;
@@ -185,9 +185,9 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
                     int nFailedInfo = -1;
                     string strFailMsg = string.Empty;
 
-                    // A GOLD install gets the new-install message. Any other value, such as
-                    // UPDATE, gets the message that points the user to support.
-                    if (helper.Model.ActiveInstall.InstallTypeAction == DRMInstallerSubType.GOLD)
+                    // A new install gets the message asking for another folder. Any other
+                    // action, such as an upgrade, gets the message that points the user to support.
+                    if (helper.Model.ActiveInstall.InstallTypeAction == InstallTypeActions.NewInstall)
                     {
                         nFailedInfo = TEST_GEN_IS_X64_INSTALL_DIR_IN_PROG_FILES_INFO.IS_BAD_PROG_FILES_DIR_NEW;
                         // TraceMessage returns the formatted text, which is reused as the failure

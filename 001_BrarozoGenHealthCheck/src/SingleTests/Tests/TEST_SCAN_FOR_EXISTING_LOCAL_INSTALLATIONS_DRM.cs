@@ -13,17 +13,8 @@ using System.Linq;
 
 using Brarozo.IfxLite;
 using Brarozo.IfxLite.DiskDriveInfo;
-using Brarozo.IfxLite.OS.System;
-using Brarozo.IfxLite.OS.SystemServices;
-using Brarozo.IfxLite.OS.InstallationDriver;
-using Brarozo.IfxLite.OS.InstallationDriver.Msi;
-using Brarozo.IfxLite.OS.InstallationDriver.Msi.Wix3;
-using Brarozo.IfxLite.OS.Wix3;
-using Brarozo.IfxLite.Windows;
-using Brarozo.IfxLite.Win32;
 
 using Brarozo.GenHealthCheck;
-using Brarozo.GenHealthCheck.Ignition;
 using Brarozo.GenHealthCheck.Model;
 using Brarozo.GenHealthCheck.SingleTests;
 

@@ -13,19 +13,11 @@ using System.Xml.XPath;
 
 
 using Brarozo.IfxLite;
-using Brarozo.IfxLite.Forms;
-using Brarozo.IfxLite.Mail;
-using Brarozo.IfxLite.StreamUtils;
-using Brarozo.IfxLite.Xml.Linq;
 
-using Brarozo.GenHealthCheck.Forms;
-using Brarozo.GenHealthCheck.Ignition;
 using Brarozo.GenHealthCheck.Model;
 using Brarozo.GenHealthCheck.Xml;
 using Brarozo.GenHealthCheck.XmlSchema;
 using Brarozo.GenHealthCheck.SingleTests;
-using Brarozo.GenHealthCheck.Tests;
-using Brarozo.GenHealthCheck.Xsl;
 using Brarozo.GenHealthCheck.XmlSchema.Quavito.v1_0;
 using Brarozo.Generic.Flavour;
 

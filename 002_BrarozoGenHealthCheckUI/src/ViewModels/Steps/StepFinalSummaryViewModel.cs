@@ -116,7 +116,7 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
 		{
 			get
 			{
-				return (this.ActiveInstall.InstallTypeAction == TypeOfAction.New);
+				return (this.ActiveInstall.InstallTypeAction == InstallTypeActions.NewInstall);
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
 		{
 			get
 			{
-				return (this.ActiveInstall.InstallTypeAction == TypeOfAction.Upgrade);
+				return (this.ActiveInstall.InstallTypeAction == InstallTypeActions.Upgrade);
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
 		{
 			get
 			{
-				return (this.ActiveInstall.InstallTypeAction == TypeOfAction.Uninstall);
+				return (this.ActiveInstall.InstallTypeAction == InstallTypeActions.Uninstall);
 			}
 		}
 
