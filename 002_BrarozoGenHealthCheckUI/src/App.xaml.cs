@@ -17,7 +17,6 @@ namespace Brarozo.GenHealthCheck.UI
     using Brarozo.GenHealthCheck;
     using Brarozo.GenHealthCheck.UI.Framework;
     using Brarozo.IfxLite;
-    using Brarozo.IfxLite.MsgBox;
     using Brarozo.IfxLite.MsgBox.Wpf;
 
     public partial class App : Application, ISingleInstanceApp

@@ -14,7 +14,6 @@ namespace Brarozo.GenHealthCheck.UI
     using Brarozo.GenHealthCheck;
     using Brarozo.GenHealthCheck.UI.Framework;
     using Brarozo.GenHealthCheck.UI.Common.Framework;
-    using Brarozo.IfxLite.MsgBox;
     using Brarozo.IfxLite.MsgBox.Wpf;
     using System.ComponentModel.Composition.Primitives;
 
