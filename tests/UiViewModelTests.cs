@@ -1,0 +1,189 @@
+/*
+ * The window's view models on the composed program, built under Mono: the title, the install
+ * folder screen, the customer details screen, the summary, and the master view moving on.
+ */
+using System.Collections.Generic;
+using System.Linq;
+
+using Caliburn.Micro;
+using Xunit;
+
+using Brarozo.GenHealthCheck.Model;
+using Brarozo.GenHealthCheck.Sequence;
+using Brarozo.GenHealthCheck.UI.Common.Flows;
+using Brarozo.GenHealthCheck.UI.Framework;
+using Brarozo.GenHealthCheck.UI.ViewModels;
+using Brarozo.GenHealthCheck.UI.ViewModels.Steps;
+
+namespace Brarozo.GenHealthCheck.Tests
+{
+    public class UiViewModelTests
+    {
+        static readonly string Config = "/PIHC_CONFIG=" + Composition.ShippedConfig;
+
+        /// <summary>Counts the navigation rechecks the screens ask for.</summary>
+        class RecheckCounter : IHandle<AppUIActionMsg>
+        {
+            public int Count;
+
+            public void Handle(AppUIActionMsg message)
+            {
+                if (message.Action == AppUIAction.RecheckNavStatus)
+                {
+                    Count++;
+                }
+            }
+        }
+
+        static RecheckCounter SubscribeCounter()
+        {
+            var counter = new RecheckCounter();
+            IoC.Get<IEventAggregator>().Subscribe(counter);
+            return counter;
+        }
+
+        static IMasterModel LoadAt(string stepKey, params string[] args)
+        {
+            var master = Composition.Load(new[] { Config }.Concat(args).ToArray());
+            Composition.Walk(master, stepKey);
+            return master;
+        }
+
+        [Fact]
+        public void TheTitleIsFixedUntilLoadedThenNamesProductVersionAndRunMode()
+        {
+            var master = Composition.Compose(Config).GetExportedValue<IMasterModel>();
+            var title = new TitleViewModel();
+            var changes = new List<string>();
+            title.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            Assert.Equal("BRAROZO Install Wizard", title.AppTitle);
+
+            master.LoadModels();
+            Assert.Contains("AppTitle", changes);
+            Assert.Equal("Quavito Cloud Suite Pre-Install Check for v5.0", title.AppTitle);
+
+            Composition.Load(Config, "/INSTALLER=x");
+            Assert.Equal("Quavito Cloud Suite Install Wizard for v5.0", new TitleViewModel().AppTitle);
+        }
+
+        [Fact]
+        public void TheInstallFolderIsNormalisedAndOnlyARootedValidPathLetsTheStepContinue()
+        {
+            var master = LoadAt(SequenceItemIDs.STEP_INSTALL_DIRECTORY);
+            var step = (IStep_NewInstallDirectory)master.CurrentStep;
+            var userConfig = master.HealthModel.ActiveInstall.UserConfigFile;
+            var screen = new StepNewInstallDirectoryViewModel(step);
+            var counter = SubscribeCounter();
+            Assert.Equal(step.Name, screen.StepLabel);
+
+            var cases = new[]
+            {
+                new { Typed = " D: ", Stored = @"D:\Tax Assistant", Valid = true },
+                new { Typed = "Apps", Stored = "Apps", Valid = false },
+                new { Typed = @"E:Apps\", Stored = @"E:\Apps", Valid = true },
+                new { Typed = "", Stored = "", Valid = false },
+                new { Typed = @"\\server\share\Apps", Stored = @"\\server\share\Apps", Valid = true },
+                new { Typed = @"C:\Apps|Old", Stored = @"C:\Apps|Old", Valid = false },
+            };
+            foreach (var c in cases)
+            {
+                screen.InstallDirectory = c.Typed;
+                Assert.Equal(c.Stored, userConfig.InstallDir);
+                Assert.Equal(c.Valid, screen.HasValidSettings);
+                Assert.Equal(c.Valid, step.HasValidSettings);
+                Assert.Equal(c.Valid, step.CanContinue);
+            }
+            Assert.Equal(cases.Length, counter.Count);
+        }
+
+        [Fact]
+        public void CustomerDetailsNeedBothTheCompanyNameAndTheCustomerReference()
+        {
+            var master = LoadAt(SequenceItemIDs.STEP_CUSTOMER_DETAILS);
+            var step = (IStep_CustomerDetails)master.CurrentStep;
+            var userConfig = master.HealthModel.ActiveInstall.UserConfigFile;
+            var screen = new StepCustomerDetailsViewModel(step);
+            var counter = SubscribeCounter();
+
+            screen.CompanyName = "Test Company";
+            Assert.False(step.HasValidCustomerDetails);
+            Assert.False(step.CanContinue);
+            Assert.Equal("The customer reference is a mandatory field", screen["CustomerReference"]);
+
+            screen.CustomerReference = "1234-56";
+            Assert.True(step.HasValidCustomerDetails);
+            Assert.True(step.CanContinue);
+            Assert.Equal("Test Company", userConfig.CompanyName);
+            Assert.Equal("1234-56", userConfig.CustomerReference);
+            Assert.Null(screen["CustomerReference"]);
+
+            screen.CompanyName = "  ";
+            Assert.False(step.CanContinue);
+            Assert.Equal(3, counter.Count);
+        }
+
+        [Fact]
+        public void TheSummaryCountsAndListsPassedWarnedFailedAndSkippedChecks()
+        {
+            var master = LoadAt(SequenceItemIDs.STEP_FINAL_SUMMARY);
+            var tests = master.SequenceModel.AllTests.ToList();
+            Assert.True(tests.Count > 6);
+            var mix = new[] { TestStatus.Warn, TestStatus.Fail, TestStatus.Skip, TestStatus.Warn, TestStatus.Skip };
+            for (int i = 0; i < tests.Count; i++)
+            {
+                tests[i].CurrentTestRun.Status = i < mix.Length ? mix[i] : TestStatus.Pass;
+            }
+
+            var summary = new StepFinalSummaryViewModel(master.CurrentStep);
+            Assert.Equal(tests.Count + " Tests completed.", summary.TestsCompletedText);
+            Assert.Equal("Passed " + (tests.Count - mix.Length), summary.TestsPassedText);
+            Assert.Equal("Failed 1", summary.TestsFailedText);
+            Assert.Equal("Warnings 2", summary.TestsWarningsText);
+            Assert.Equal("Skipped 2", summary.TestsSkippedText);
+            Assert.Equal(new[] { tests[0].Title, tests[3].Title }, summary.ListOfWarnings.Select(t => t.Title));
+            Assert.Equal(new[] { tests[1].Title }, summary.ListOfFailedTests.Select(t => t.Title));
+            Assert.Equal(new[] { tests[2].Title, tests[4].Title }, summary.ListOfSkippedTests.Select(t => t.Title));
+            Assert.All(summary.ListOfWarnings, t => Assert.Null(t.Trace));
+            Assert.True(summary.HasWarnings && summary.HasFailedTests && summary.HasSkippedTests);
+            Assert.True(summary.IsNewInstall);
+            Assert.Equal(master.HealthModel.ActiveInstall.UserConfigFile.InstallDir, summary.InstallDir);
+            Assert.Equal(((IStep_FinalSummary)master.CurrentStep).ActionSummaryText, summary.ActionSummaryText);
+        }
+
+        [Fact]
+        public void TheMasterViewLoadsTheModelsShowsEachStepAndFollowsItsNextButton()
+        {
+            var master = Composition.Compose(Config).GetExportedValue<IMasterModel>();
+            var activity = new StepActivityViewModel();
+            var view = new MasterViewModel(new TitleViewModel(), activity);
+            ((IActivate)view).Activate();
+
+            Assert.True(master.AreModelsLoaded);
+            Assert.IsType<StepWelcomeViewModel>(activity.SingleStepView);
+            Assert.StartsWith("Welcome to the Quavito Cloud Suite", ((StepWelcomeViewModel)activity.SingleStepView).WelcomeMessage1);
+            Assert.True(view.CanNext);
+            Assert.Equal("Next", view.NextStepLabel);
+
+            view.Next();
+            var scan = Assert.IsType<StepWithTestsViewModel>(activity.SingleStepView);
+            var step = (Sequence.Framework.StepBase_WithTests)master.CurrentStep;
+            Assert.Equal(step.Tests.Select(t => t.Title), scan.Tests.Select(t => t.Title));
+            Assert.Equal(step.Tests.Select(t => t.CurrentTestRun.Status), scan.Tests.Select(t => t.Status));
+
+            Composition.Walk(master, SequenceItemIDs.STEP_LICENCE_AGREEMENT);
+            var licence = Assert.IsType<StepLicenceAgreementViewModel>(activity.SingleStepView);
+            Assert.StartsWith(@"{\rtf", licence.LicenceTextRTF);
+            Assert.False(view.CanNext);
+            var changes = new List<string>();
+            view.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            licence.HasAgreedLicence = true;
+            Assert.Contains("CanNext", changes);
+            Assert.True(view.CanNext);
+
+            Composition.Walk(master, SequenceItemIDs.STEP_FINAL_SUMMARY);
+            Assert.IsType<StepFinalSummaryViewModel>(activity.SingleStepView);
+            Assert.Equal("Install", view.NextStepLabel);
+            Assert.False(view.CanNext);
+        }
+    }
+}
