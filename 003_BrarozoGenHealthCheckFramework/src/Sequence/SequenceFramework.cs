@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using System.Reflection;
 
 using Caliburn.Micro;
 
@@ -82,7 +83,9 @@ namespace Brarozo.GenHealthCheck.Sequence.Framework
             Coroutine.BeginExecute(results.GetEnumerator(), null, (s, e) => error = e.Error);
             if (error != null)
             {
-                throw new GenHealthCheckException(error, error.GetBaseException().Message);
+                // A handler of a message the step published fails inside a reflection call.
+                var cause = error is TargetInvocationException && error.InnerException != null ? error.InnerException : error;
+                throw new GenHealthCheckException(cause, cause.Message);
             }
         }
     }
