@@ -42,6 +42,7 @@ namespace Brarozo.GenHealthCheck.Tests
             batch.AddExportedValue<ICmdLineProvider>(new CmdLineProvider(args));
             container.Compose(batch);
             IoC.GetInstance = (type, key) => container.GetExportedValue<object>(key ?? AttributedModelServices.GetContractName(type));
+            IoC.BuildUp = instance => container.SatisfyImportsOnce(instance);
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + Proxy.Value);
             return container;
         }

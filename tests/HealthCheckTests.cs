@@ -270,8 +270,13 @@ namespace Brarozo.GenHealthCheck.Tests
                 }
             }) { IsBackground = true };
             server.Start();
-            Func<string, ISingleTest> run = url => Run(NewModel(), TEST_GEN_CAN_ACCESS_URL_INFO.Id,
-                b => ((IHas4Parameters)b).AddParameters(url, "Cloud Suite access", "Quavito", ActionOnError.Abort.ToString()));
+            Func<string, ISingleTest> run = url =>
+            {
+                var model = NewModel();
+                WebRequest.DefaultWebProxy = null;
+                return Run(model, TEST_GEN_CAN_ACCESS_URL_INFO.Id,
+                    b => ((IHas4Parameters)b).AddParameters(url, "Cloud Suite access", "Quavito", ActionOnError.Abort.ToString()));
+            };
             try
             {
                 AssertResult(TestStatus.Pass, 0, run(string.Format("http://127.0.0.1:{0}/ok", port)));
