@@ -99,7 +99,7 @@ namespace Brarozo.GenHealthCheck.Tests
         [Fact]
         public void CustomerDetailsNeedBothTheCompanyNameAndTheCustomerReference()
         {
-            var master = LoadAt(SequenceItemIDs.STEP_CUSTOMER_DETAILS);
+            var master = LoadAt(SequenceItemIDs.STEP_CUSTOMER_DETAILS, "/INSTALLER=x");
             var step = (IStep_CustomerDetails)master.CurrentStep;
             var userConfig = master.HealthModel.ActiveInstall.UserConfigFile;
             var screen = new StepCustomerDetailsViewModel(step);

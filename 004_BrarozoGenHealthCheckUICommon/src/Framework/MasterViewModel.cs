@@ -57,8 +57,16 @@ namespace Brarozo.GenHealthCheck.UI.Framework
             }
             catch (Exception ex)
             {
-                new MsgBoxFactory().Show(ex.ExceptionToDetailsString(), "Error in Pre-Installer Health Check", MessageBoxButton.OK, MessageBoxImage.Error);
+                this.ShowError(ex);
             }
+        }
+
+        /// <summary>
+        /// Kept apart from Next so that Next compiles without the WPF assemblies, as under Mono.
+        /// </summary>
+        private void ShowError(Exception ex)
+        {
+            new MsgBoxFactory().Show(ex.ExceptionToDetailsString(), "Error in Pre-Installer Health Check", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         public void Handle(AppUIActionMsg message)

@@ -13,6 +13,12 @@ namespace Brarozo.GenHealthCheck.UI.Framework
 
     public abstract class ShellViewModelBase : Conductor<object>, IShell
     {
+        protected ShellViewModelBase()
+        {
+            // Caliburn shows this as the window's caption.
+            this.DisplayName = "Pre-Installer Health Check";
+        }
+
         [Import]
         public MasterViewModel MasterView { get; set; }
 
