@@ -68,11 +68,11 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
                 // A null value throws here, before anything is stored.
                 string pathValue = value.Trim ().TrimTrailingSlash ();
 
-				// A bare drive gets a default subfolder. For example, "D:" becomes "D:\Tax
-				// Assistant".
+				// A bare drive, with or without its colon, gets a default subfolder. For example,
+				// "D" and "D:" both become "D:\Tax Assistant".
 				if (this.DRIVE_ONLY_PATTERN.IsMatch (pathValue))
 				{
-					pathValue = string.Format ("{0}\\{1}", pathValue, "Tax Assistant");
+					pathValue = string.Format ("{0}:\\{1}", pathValue[0], "Tax Assistant");
 				}
 
 				// Index 2 always exists at this point: the only two-character value this pattern
