@@ -120,7 +120,7 @@ namespace Brarozo.GenHealthCheck.Tests
             {
                 AssertResult(TestStatus.Skip, 0, Run(NewModel(), TEST_GEN_HAS_VALID_IE_VERSION_INFO.Id));
             }
-            using (new RegistryInput(Registry.LocalMachine, key, "svcVersion", "11.0.9600.19036", "Version", "9.11.9600.19036"))
+            using (new RegistryInput(Registry.LocalMachine, key, "svcVersion", "11.0.9600.19036", "Version", "7.0.5730.13"))
             {
                 AssertResult(TestStatus.Pass, 0, Run(NewModel(), TEST_GEN_HAS_VALID_IE_VERSION_INFO.Id));
             }

@@ -1,9 +1,14 @@
 /*
  * The window's view models on the composed program, built under Mono: the title, the install
- * folder screen, the customer details screen, the summary, and the master view moving on.
+ * folder screen, the summary, and the master view walked through every screen of a new install
+ * to the stand-in installer.
  */
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Threading;
 
 using Caliburn.Micro;
 using Xunit;
@@ -79,6 +84,7 @@ namespace Brarozo.GenHealthCheck.Tests
             var cases = new[]
             {
                 new { Typed = " D: ", Stored = @"D:\Tax Assistant", Valid = true },
+                new { Typed = "D", Stored = @"D:\Tax Assistant", Valid = true },
                 new { Typed = "Apps", Stored = "Apps", Valid = false },
                 new { Typed = @"E:Apps\", Stored = @"E:\Apps", Valid = true },
                 new { Typed = "", Stored = "", Valid = false },
@@ -94,32 +100,6 @@ namespace Brarozo.GenHealthCheck.Tests
                 Assert.Equal(c.Valid, step.CanContinue);
             }
             Assert.Equal(cases.Length, counter.Count);
-        }
-
-        [Fact]
-        public void CustomerDetailsNeedBothTheCompanyNameAndTheCustomerReference()
-        {
-            var master = LoadAt(SequenceItemIDs.STEP_CUSTOMER_DETAILS, "/INSTALLER=x");
-            var step = (IStep_CustomerDetails)master.CurrentStep;
-            var userConfig = master.HealthModel.ActiveInstall.UserConfigFile;
-            var screen = new StepCustomerDetailsViewModel(step);
-            var counter = SubscribeCounter();
-
-            screen.CompanyName = "Test Company";
-            Assert.False(step.HasValidCustomerDetails);
-            Assert.False(step.CanContinue);
-            Assert.Equal("The customer reference is a mandatory field", screen["CustomerReference"]);
-
-            screen.CustomerReference = "1234-56";
-            Assert.True(step.HasValidCustomerDetails);
-            Assert.True(step.CanContinue);
-            Assert.Equal("Test Company", userConfig.CompanyName);
-            Assert.Equal("1234-56", userConfig.CustomerReference);
-            Assert.Null(screen["CustomerReference"]);
-
-            screen.CompanyName = "  ";
-            Assert.False(step.CanContinue);
-            Assert.Equal(3, counter.Count);
         }
 
         [Fact]
@@ -153,37 +133,108 @@ namespace Brarozo.GenHealthCheck.Tests
         [Fact]
         public void TheMasterViewLoadsTheModelsShowsEachStepAndFollowsItsNextButton()
         {
-            var master = Composition.Compose(Config).GetExportedValue<IMasterModel>();
+            var record = Path.Combine(Path.GetTempPath(), "pihc_installer_record_" + Guid.NewGuid().ToString("N") + ".txt");
+            Environment.SetEnvironmentVariable("PIHC_INSTALLER_RECORD", record);
+            try
+            {
+                SequenceTests.OnAnExpiredSystem(() => WalkTheWindowToTheInstaller(record));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PIHC_INSTALLER_RECORD", null);
+                File.Delete(record);
+            }
+        }
+
+        /// <summary>
+        /// Next is refused, and pressing it stays on the screen, until the input is given; then
+        /// the master view is told to recheck and allows it.
+        /// </summary>
+        static void NextAllowedOnlyAfter(MasterViewModel view, System.Action input)
+        {
+            var screen = ((StepActivityViewModel)view.StepActivity).SingleStepView;
+            Assert.False(view.CanNext);
+            view.Next();
+            Assert.Same(screen, ((StepActivityViewModel)view.StepActivity).SingleStepView);
+
+            var changes = new List<string>();
+            view.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            input();
+            Assert.Contains("CanNext", changes);
+            Assert.True(view.CanNext);
+            view.Next();
+        }
+
+        static void WalkTheWindowToTheInstaller(string record)
+        {
+            var master = Composition.Compose(Config, "/INSTALLER=" + SequenceTests.Installer).GetExportedValue<IMasterModel>();
             var activity = new StepActivityViewModel();
             var view = new MasterViewModel(new TitleViewModel(), activity);
             ((IActivate)view).Activate();
 
             Assert.True(master.AreModelsLoaded);
-            Assert.IsType<StepWelcomeViewModel>(activity.SingleStepView);
-            Assert.StartsWith("Welcome to the Quavito Cloud Suite", ((StepWelcomeViewModel)activity.SingleStepView).WelcomeMessage1);
+            var welcome = Assert.IsType<StepWelcomeViewModel>(activity.SingleStepView);
+            Assert.Equal("Welcome to the Quavito Cloud Suite version 5.0 installer.", welcome.WelcomeMessage1);
             Assert.True(view.CanNext);
             Assert.Equal("Next", view.NextStepLabel);
 
             view.Next();
             var scan = Assert.IsType<StepWithTestsViewModel>(activity.SingleStepView);
             var step = (Sequence.Framework.StepBase_WithTests)master.CurrentStep;
+            Assert.Equal(SequenceItemIDs.STEP_INITIAL_SCAN, step.Key);
             Assert.Equal(step.Tests.Select(t => t.Title), scan.Tests.Select(t => t.Title));
             Assert.Equal(step.Tests.Select(t => t.CurrentTestRun.Status), scan.Tests.Select(t => t.Status));
 
-            Composition.Walk(master, SequenceItemIDs.STEP_LICENCE_AGREEMENT);
+            view.Next();
+            var warning = Assert.IsType<StepOperatingSystemValidationViewModel>(activity.SingleStepView);
+            Assert.Contains("Windows XP", warning.MessageLine2);
+            NextAllowedOnlyAfter(view, () => warning.HasAgreedOperatingSystemWarning = true);
+
+            Assert.IsType<StepWithTestsViewModel>(activity.SingleStepView);
+            Assert.Equal(SequenceItemIDs.STEP_SCAN_PC_ENVIRONMENT, master.CurrentStep.Key);
+            view.Next();
             var licence = Assert.IsType<StepLicenceAgreementViewModel>(activity.SingleStepView);
             Assert.StartsWith(@"{\rtf", licence.LicenceTextRTF);
-            Assert.False(view.CanNext);
-            var changes = new List<string>();
-            view.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
-            licence.HasAgreedLicence = true;
-            Assert.Contains("CanNext", changes);
-            Assert.True(view.CanNext);
+            NextAllowedOnlyAfter(view, () => licence.HasAgreedLicence = true);
 
-            Composition.Walk(master, SequenceItemIDs.STEP_FINAL_SUMMARY);
-            Assert.IsType<StepFinalSummaryViewModel>(activity.SingleStepView);
-            Assert.Equal("Install", view.NextStepLabel);
+            var details = Assert.IsType<StepCustomerDetailsViewModel>(activity.SingleStepView);
+            details.CompanyName = "Test Company";
             Assert.False(view.CanNext);
+            Assert.Equal("The customer reference is a mandatory field", details["CustomerReference"]);
+            details.CustomerReference = "1234-56";
+            Assert.True(view.CanNext);
+            details.CompanyName = "  ";
+            Assert.Equal("The company name is a mandatory field", details["CompanyName"]);
+            NextAllowedOnlyAfter(view, () => details.CompanyName = "Test Company");
+
+            var folder = Assert.IsType<StepNewInstallDirectoryViewModel>(activity.SingleStepView);
+            var defaultDir = Path.Combine(DriveInfo.GetDrives().First(d => d.DriveType == DriveType.Fixed).Name, "Tax Assistant");
+            Assert.Equal(defaultDir, folder.InstallDirectory);
+            NextAllowedOnlyAfter(view, () => folder.InstallDirectory = @"C:\Apps\Tax Assistant");
+
+            Assert.IsType<StepWithTestsViewModel>(activity.SingleStepView);
+            Assert.Equal(SequenceItemIDs.STEP_INSTALL_SPECIFIC_SCAN, master.CurrentStep.Key);
+            view.Next();
+            var summary = Assert.IsType<StepFinalSummaryViewModel>(activity.SingleStepView);
+            Assert.Equal("New installation of Quavito Cloud Suite v5.0.0.0", summary.ActionSummaryText);
+            Assert.Equal("Install", view.NextStepLabel);
+            Assert.True(view.CanNext);
+            Assert.False(File.Exists(record));
+
+            view.Next();
+            Assert.IsType<StepRunInstallerViewModel>(activity.SingleStepView);
+            var stopwatch = Stopwatch.StartNew();
+            while (!File.Exists(record) && stopwatch.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(100);
+            }
+            Thread.Sleep(200);
+            var recorded = File.ReadAllText(record);
+            Assert.Contains("ARGS: " + Path.Combine(Path.GetTempPath(), MasterModel.USER_CONFIG_FILE), recorded);
+            Assert.Contains("install_dir=\"C:\\Apps\\Tax Assistant\"", recorded);
+            Assert.Contains("company_name=\"Test Company\"", recorded);
+            Assert.Contains("company_ref=\"1234-56\"", recorded);
+            Assert.Contains("installer_version=\"5.0.0.0\"", recorded);
         }
     }
 }
