@@ -24,7 +24,7 @@ namespace Brarozo.GenHealthCheck.Tests
 {
     public class HealthCheckTests
     {
-        const string DRM_KEY = @"Software\VB and VBA Program Settings\Tax Assistant\Installation";
+        internal const string DRM_KEY = @"Software\VB and VBA Program Settings\Tax Assistant\Installation";
 
         static IGenHealthCheckModel NewModel(string config = null)
         {
@@ -387,7 +387,7 @@ namespace Brarozo.GenHealthCheck.Tests
         /// Sets (or, for null, removes) values under a registry key for the length of a test and
         /// puts back what was there: the old values, or no key at all when it had to be created.
         /// </summary>
-        sealed class RegistryInput : IDisposable
+        internal sealed class RegistryInput : IDisposable
         {
             readonly RegistryKey _hive;
             readonly string _key;

@@ -15,14 +15,12 @@ using Xunit;
 using Brarozo.GenHealthCheck.Model;
 using Brarozo.GenHealthCheck.Sequence;
 using Brarozo.GenHealthCheck.Sequence.Framework;
+using Brarozo.GenHealthCheck.SingleTests.Tests;
 
 namespace Brarozo.GenHealthCheck.Tests
 {
     public class SequenceTests : IDisposable
     {
-        const string InstallKey = @"Software\VB and VBA Program Settings\Tax Assistant\Installation";
-        const string OsKey = @"SOFTWARE\Microsoft\Windows NT\CurrentVersion";
-
         public static readonly string Installer = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/installer/stand_in_installer.sh"));
         public static readonly string Config = "/PIHC_CONFIG=" + Composition.ShippedConfig;
 
@@ -31,31 +29,21 @@ namespace Brarozo.GenHealthCheck.Tests
         public SequenceTests()
         {
             Directory.CreateDirectory(_dir);
-            Registry.CurrentUser.DeleteSubKeyTree(InstallKey, false);
         }
 
         public void Dispose()
         {
-            Registry.CurrentUser.DeleteSubKeyTree(InstallKey, false);
             Directory.Delete(_dir, true);
         }
 
         /// <summary>Runs the walk with Windows XP facts in the registry, removed afterwards.</summary>
         public static void OnAnExpiredSystem(Action walk)
         {
-            Assert.Null(Registry.LocalMachine.OpenSubKey(OsKey));
-            using (var key = Registry.LocalMachine.CreateSubKey(OsKey))
-            {
-                key.SetValue("ProductName", "Microsoft Windows XP");
-                key.SetValue("CurrentVersion", "5.1");
-            }
-            try
+            string osKey = TEST_GEN_IS_VALID_OS_INFO.WINDOWS_VERSION_KEY;
+            Assert.Null(Registry.LocalMachine.OpenSubKey(osKey));
+            using (new HealthCheckTests.RegistryInput(Registry.LocalMachine, osKey, "ProductName", "Microsoft Windows XP", "CurrentVersion", "5.1"))
             {
                 walk();
-            }
-            finally
-            {
-                Registry.LocalMachine.DeleteSubKeyTree(OsKey);
             }
         }
 
@@ -74,13 +62,12 @@ namespace Brarozo.GenHealthCheck.Tests
             new XDocument(new XElement("pihc_user_config", new XElement("installer",
                 new XElement("customer", new XAttribute("company_name", "Old Company"), new XAttribute("company_ref", "9876-54")))))
                 .Save(Path.Combine(app, "ptp_userconfig.xml"));
-            using (var key = Registry.CurrentUser.CreateSubKey(InstallKey))
+            IMasterModel master;
+            using (new HealthCheckTests.RegistryInput(Registry.CurrentUser, HealthCheckTests.DRM_KEY, "Folder", app + "\\"))
             {
-                key.SetValue("Folder", app + "\\");
+                master = Composition.Load(Config, "/INSTALLER=" + Installer);
+                Composition.Walk(master, SequenceItemIDs.STEP_FINAL_SUMMARY);
             }
-
-            var master = Composition.Load(Config, "/INSTALLER=" + Installer);
-            Composition.Walk(master, SequenceItemIDs.STEP_FINAL_SUMMARY);
 
             var userConfig = master.HealthModel.ActiveInstall.UserConfigFile;
             Assert.Equal(InstallTypeActions.Upgrade, master.HealthModel.ActiveInstall.InstallTypeAction);
