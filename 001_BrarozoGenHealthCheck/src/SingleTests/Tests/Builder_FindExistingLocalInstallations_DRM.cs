@@ -291,8 +291,9 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
 						currentVersion = new Version(info.FileVersion);
 					}
 
-					// Version's inequality operator compares the parts by value, not by reference.
-					if (currentVersion != zeroVersion)
+					// Version's inequality operator compares the parts by value, not by reference,
+					// and an unset revision (-1) differs from 0, so "0.0.0.0" is tested as well.
+					if (currentVersion != zeroVersion && currentVersion != new Version(0, 0, 0, 0))
 					{
 						// Send this version back to the UI
 						dirData.ActiveDirectory.CurrentVersion = currentVersion;

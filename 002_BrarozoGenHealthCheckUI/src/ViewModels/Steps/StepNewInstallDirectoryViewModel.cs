@@ -132,6 +132,7 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
                 {
                     this.InstallDirectory = folderBrowser.SelectedPath;
                 }
+                folderBrowser.Dispose ();
             }
         }
 
