@@ -41,12 +41,11 @@ namespace Brarozo.GenHealthCheck.Sequence
                 Brarozo.GenHealthCheck.SingleTests.Tests.TEST_GEN_DOES_INSTALL_DRIVE_MEET_MIN_SPACE_REQS_INFO.Id);
             (param as IHasMinimumDriveSpaceParameters)
                                 .AddParameters(
-                                    3221225472L, // 3GB for new install
-                                    16106127360L, // 15GB for upgrade install
+                                    BespokeGlobal.DiskSpace.Standalone.DISK_SPACE_MIN, // 3GB for new install
+                                    BespokeGlobal.DiskSpace.Standalone.DISK_SPACE_RECOMMENDED, // 15GB for upgrade install
                                     Model.InstallerInfo.Flavour.SystemRequirementsUrl);
-            // Thresholds are in bytes, 1 GB being 1024³ = 1,073,741,824: new install 3 ×
-            // 1,073,741,824 = 3,221,225,472; upgrade 15 × 1,073,741,824 = 16,106,127,360. The
-            // flavour's system-requirements URL goes with them.
+            // Thresholds are in bytes: new install 3 GiB, upgrade 15 GiB. The flavour's
+            // system-requirements URL goes with them.
             Tests.Add(param.BuildTest());
 
             //on upgrade, read the customer reference from the app config file

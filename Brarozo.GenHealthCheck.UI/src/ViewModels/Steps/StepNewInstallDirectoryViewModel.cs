@@ -72,7 +72,7 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
 				// "D" and "D:" both become "D:\Tax Assistant".
 				if (this.DRIVE_ONLY_PATTERN.IsMatch (pathValue))
 				{
-					pathValue = string.Format ("{0}:\\{1}", pathValue[0], "Tax Assistant");
+					pathValue = string.Format ("{0}:\\{1}", pathValue[0], BespokeGlobal.Directories.DRM_DEFAULT_INSTALL_DIR_NAME);
 				}
 
 				// Index 2 always exists at this point: the only two-character value this pattern
