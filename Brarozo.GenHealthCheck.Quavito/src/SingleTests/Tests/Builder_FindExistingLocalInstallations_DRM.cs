@@ -48,10 +48,6 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
 		}
 		public void FindExistingInstallations(object sender, ExecuteTestEventArgs e)
 		{
-			// Binds the inherited SafeTestAction to a delegate of this exact signature; the last
-			// argument passed below is Model.IsInUIMode.
-			Action<string, ExecuteTestEventArgs, Action<ITestHelper>, bool> SafeTestAction = this.SafeTestAction;
-
 			SafeTestAction("FindExistingInstallations_DRM", e, (helper) =>
 			{
 				helper.SetInProgress();
@@ -182,9 +178,9 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
 		{
 			helper.TraceMessage("Scanning Quavito install dir registry location at [HKCU\\{0}]...", registryPath);
 
-			bool registoryEntryExists = helper.Reg.DoesRegistryValueExist(helper.Reg.HKCU, registryPath);
+			bool registryEntryExists = helper.Reg.DoesRegistryValueExist(helper.Reg.HKCU, registryPath);
 
-			if (registoryEntryExists == true)
+			if (registryEntryExists == true)
 			{
 				/////////////////////////////////////////////////////////////////////////////
 				// Get the registry entry

@@ -196,11 +196,11 @@ namespace Brarozo.GenHealthCheck.SingleTests.Tests
                     }
                     else
                     {
-                        var isrInfo = Model.InstallerInfo.Flavour;
+                        var flavour = Model.InstallerInfo.Flavour;
                         nFailedInfo = TEST_GEN_IS_X64_INSTALL_DIR_IN_PROG_FILES_INFO.IS_BAD_PROG_FILES_DIR_UPDATE;
                         // The support name and phone number are read from the installer's flavour
                         // to fill {1} and {2}.
-                        strFailMsg = helper.TraceMessage(InfoClass.Texts[nFailedInfo], str_install_dir, isrInfo.BrarozoSupport, isrInfo.SupportPhone);
+                        strFailMsg = helper.TraceMessage(InfoClass.Texts[nFailedInfo], str_install_dir, flavour.BrarozoSupport, flavour.SupportPhone);
                     }
 
                     // The failure records both the negative code and the formatted message.

@@ -49,7 +49,7 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
 		/// The trailing class is optional, so any string starting with a letter and a colon
 		/// matches. The setter checks position 2 itself to tell "D:Apps" from "D:\Apps".
 		/// </summary>
-		private Regex DRIVE_LETER_START_PATTERN = new Regex(@"^[a-zA-Z]\:[^\\]?", RegexOptions.Compiled);
+		private Regex DRIVE_LETTER_START_PATTERN = new Regex(@"^[a-zA-Z]\:[^\\]?", RegexOptions.Compiled);
 		private string ProductName { get; set; }
         /// <summary>
         /// The attributes feed the base class's error tracking, and HasValidSettings reports the
@@ -78,7 +78,7 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
 				// Index 2 always exists at this point: the only two-character value this pattern
 				// can match is "X:", and the previous rule has already lengthened it. For example,
 				// "E:Apps" becomes "E:\Apps".
-				if (this.DRIVE_LETER_START_PATTERN.IsMatch (pathValue) && (pathValue [2] != '\\'))
+				if (this.DRIVE_LETTER_START_PATTERN.IsMatch (pathValue) && (pathValue [2] != '\\'))
 				{
 					pathValue = string.Format ("{0}\\{1}", pathValue.Substring (0, 2), pathValue.Substring (2));
 				}
