@@ -43,16 +43,11 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels.Steps
 			// failed items are all created the same way.
 			this.ListOfSkippedTests = new BindableCollection<SummaryTestItemViewModel>(this.AllTests.GetFilteredTests(TestStatus.Skip).Select( t => new SummaryTestItemViewModel(t, false)));
 
-			var listofWarningTests = new List<SummaryTestItemViewModel>();
-
 			var listOfInstallerWarnings = this.AllTests.GetFilteredTests(TestStatus.Warn).Select(
 				t => new SummaryTestItemViewModel(t, false)
 			).ToList();
 
-			// Concatenating onto the empty list leaves ListOfWarnings with exactly one item per
-			// Warn test, in the order GetFilteredTests returns them.
-			var updatedListofWarningTests = listofWarningTests.Concat(listOfInstallerWarnings);
-			this.ListOfWarnings = new BindableCollection<SummaryTestItemViewModel>(updatedListofWarningTests);
+			this.ListOfWarnings = new BindableCollection<SummaryTestItemViewModel>(listOfInstallerWarnings);
 
 			var listOfFailedTests = this.AllTests.GetFilteredTests(TestStatus.Fail).Select(
 				t => new SummaryTestItemViewModel(t, false)
