@@ -30,11 +30,11 @@ namespace Brarozo.GenHealthCheck.UI.ViewModels
         {
             switch (this.CurrentStep.Key)
             {
-				case "STEP_INSTALL_DIRECTORY":
+				case SequenceItemIDs.STEP_INSTALL_DIRECTORY:
 					this.SingleStepView = new StepNewInstallDirectoryViewModel (this.CurrentStep);
 					break;
 
-                case "STEP_FINAL_SUMMARY":
+                case SequenceItemIDs.STEP_FINAL_SUMMARY:
                     this.SingleStepView = new StepFinalSummaryViewModel(this.CurrentStep);
                     break;
 
